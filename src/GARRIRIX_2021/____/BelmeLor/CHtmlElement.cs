@@ -105,6 +105,7 @@ namespace BelmeLor
                 Element ele = element.FirstOrDefault(x => x.Attributes.ContainsKey("charset") || x.Attributes.ContainsKey("encoding"));
                 if (null == ele) return null;
                 string cstr = ele.Attributes.ContainsKey("encoding") ? ele.Attributes["encoding"] : ele.Attributes["charset"];
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 return Encoding.GetEncoding(cstr);
             }
             catch (Exception)
@@ -149,7 +150,7 @@ namespace BelmeLor
                         else
                         {
                             var cld = tbofs.Children.First();
-                            if ((cld.Start - 1) > (tbofs.Start + tbofs.Length))
+                            if (cld.Start > (tbofs.Start + tbofs.Length))
                                 tbofs.Children.Insert(0, new Element()
                                 {
                                     InnerText = htmlstr.Substring(tbofs.Start + tbofs.Length, cld.Start - tbofs.Start - tbofs.Length),
@@ -160,7 +161,7 @@ namespace BelmeLor
                             {
                                 var cur = tbofs.Children[i];
                                 var nxt = tbofs.Children[i + 1];
-                                if ((nxt.Start - 1) > (cur.Start + cur.Length))
+                                if (nxt.Start > (cur.Start + cur.Length))
                                 {
                                     tbofs.Children.Insert(i + 1, new Element()
                                     {
@@ -172,7 +173,7 @@ namespace BelmeLor
                                 }
                             }
                             cld = tbofs.Children.Last();
-                            if ((lb.Start - 1) > (cld.Start + cld.Length))
+                            if (lb.Start > (cld.Start + cld.Length))
                                 tbofs.Children.Add(new Element()
                                 {
                                     InnerText = htmlstr.Substring(cld.Start + cld.Length, lb.Start - cld.Start - cld.Length),
@@ -232,7 +233,7 @@ namespace BelmeLor
                 var comment = CdataHeadReg.Match(src, idx);
                 return new Element()
                 {
-                    InnerText = comment.Value.Substring(10, comment.Value.Length - 13),
+                    InnerText = comment.Value.Substring(9, comment.Value.Length - 12),
                     Length = comment.Length,
                     Start = comment.Index,
                     TagName = "![CDATA[",
@@ -244,7 +245,7 @@ namespace BelmeLor
                 return new Element()
                 {
                     ACloseLabel = true,
-                    TagName = mt.Value.Trim('<').Trim('>').Trim('/').Trim(),
+                    TagName = mt.Value.Trim('<').Trim('>').Trim('/').Trim().ToLower(),
                     Length = mt.Length,
                     Start = mt.Index
                 };
