@@ -32,6 +32,9 @@ namespace BelmeLor.Tests
             Assert.Equal(new[] { "br", "", "b", "", "script" }, item.Children.Select(x => x.TagName));
             Assert.True(item.Children[0].IsClosed);
             Assert.Equal(new[] { "", "ab", "x", "cd", "if(a<b)go();" }, item.Children.Select(x => x.InnerText));
+            var div = FeedElement.Parse("<div\n class=\"a\"><!--\n<p>\n--><link\nhref=\"b\"/></div>").Single();
+            Assert.Equal(new[] { "!--", "link" }, div.Children.Select(x => x.TagName));
+            Assert.Equal("b", div.Children[1].Attributes["href"]);
         }
 
         [Fact]
@@ -40,6 +43,8 @@ namespace BelmeLor.Tests
             var cdata = Parse("<title><![CDATA[Atom & Co]]></title>")[0].Children.Single();
             Assert.Equal("![CDATA[", cdata.TagName);
             Assert.Equal("Atom & Co", cdata.InnerText);
+            Assert.Equal("a\nb", FeedElement.Parse("<t><![CDATA[a\nb]]></t>").Single().Children.Single().InnerText);
+            Assert.Equal("<![CDATA[open>", Parse("<title><![CDATA[open></title>")[0].InnerText);
         }
 
         [Fact]
@@ -59,7 +64,6 @@ namespace BelmeLor.Tests
 
         [Theory]
         [InlineData(null)]
-        [InlineData("<title><![CDATA[open></title>")]
         public void TryParse_RefusesWhatItCannotParse(string text)
         {
             Assert.False(FeedElement.TryParse(text, out IEnumerable<FeedElement> eles, out string message));
@@ -105,6 +109,7 @@ namespace BelmeLor.Tests
             var dic = FeedElement.GetAttsFromStr("rel='a b' href=\"c\" rel=\"d\"");
             Assert.Equal("d", dic["rel"]);
             Assert.Equal("c", dic["href"]);
+            Assert.Equal(new[] { "a=1", "b=", "c=d" }, FeedElement.GetAttsFromStr("a=1 b c = 'd'").Select(x => x.Key + "=" + x.Value));
             var att = FeedElement.GetNextAtt("x a='b c'", 1).Value;
             Assert.Equal("a", att.Name);
             Assert.Equal("b c", att.Value);

@@ -121,12 +121,12 @@ namespace BelmeLor
         {
             return $"<{TagName}>{InnerText}{(IsClosed ? $"</{TagName}>" : "")}";
         }
-        public static readonly Regex CdataHeadReg = new Regex(@"<\!\[CDATA\[.*?\]\]>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        public static readonly Regex XmlCmdHeadReg = new Regex(@"<\?[A-Za-z].*?\?>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        public static readonly Regex NoteHeadReg = new Regex(@"<\!--.*?-->", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        public static readonly Regex HtmlHeadReg = new Regex(@"<[A-Za-z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        public static readonly Regex HtmlElementReg = new Regex(@"<[\!\?\/a-zA-Z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-        public static readonly Regex HtmlElementEndReg = new Regex(@"<\/[A-Za-z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        public static readonly Regex CdataHeadReg = new Regex(@"<\!\[CDATA\[.*?\]\]>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        public static readonly Regex XmlCmdHeadReg = new Regex(@"<\?[A-Za-z].*?\?>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        public static readonly Regex NoteHeadReg = new Regex(@"<\!--.*?-->", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        public static readonly Regex HtmlHeadReg = new Regex(@"<[A-Za-z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        public static readonly Regex HtmlElementReg = new Regex(@"<[\!\?\/a-zA-Z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        public static readonly Regex HtmlElementEndReg = new Regex(@"<\/[A-Za-z].*?>", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         public static IEnumerable<Element> Parse(string htmlstr, int idx = 0)
         {
@@ -231,14 +231,15 @@ namespace BelmeLor
             if (mt.Value.StartsWith(@"<![CDATA["))
             {
                 var comment = CdataHeadReg.Match(src, idx);
-                return new Element()
-                {
-                    InnerText = comment.Value.Substring(9, comment.Value.Length - 12),
-                    Length = comment.Length,
-                    Start = comment.Index,
-                    TagName = "![CDATA[",
-                    IsClosed = true
-                };
+                if (null != comment && comment.Success)
+                    return new Element()
+                    {
+                        InnerText = comment.Value.Substring(9, comment.Value.Length - 12),
+                        Length = comment.Length,
+                        Start = comment.Index,
+                        TagName = "![CDATA[",
+                        IsClosed = true
+                    };
             }
             var endEle = HtmlElementEndReg.Match(mt.Value);
             if (null != endEle && endEle.Success)
@@ -446,7 +447,7 @@ namespace BelmeLor
         public static string GetTagNameFromHead(string head, out string atts)
         {
             head = head.Trim().TrimEnd('/').Trim();
-            int idx = head.IndexOf(' ');
+            int idx = head.IndexOfAny(" \t\r\n".ToArray());
             string tag = idx > 0 ? head.Substring(0, idx) : head;
             atts = idx > 0 ? head.Substring(idx + 1).TrimEnd('?').Trim() : string.Empty;
             return tag.Trim().ToLower();
@@ -467,7 +468,7 @@ namespace BelmeLor
 
         public readonly struct CHtmlAttrMsg
         {
-            public static readonly Regex AttrReg = new Regex(@"([\w-_]+) *=* *('.*?')*(\"".*?\"")*",RegexOptions.Compiled|RegexOptions.IgnoreCase);
+            public static readonly Regex AttrReg = new Regex(@"([\w-_]+) *=* *('.*?')*(\"".*?\"")*((?<== *)[^\s'\""]+)?",RegexOptions.Compiled|RegexOptions.IgnoreCase);
             private readonly Match label;
             public CHtmlAttrMsg(Match lb)
             {
@@ -476,7 +477,7 @@ namespace BelmeLor
             public int Start => label.Index;
             public int Length => label.Length;
             public string Name => label.Groups[1].Value;
-            public string Value => label.Groups[2].Value.Trim('\'').Trim() + label.Groups[3].Value.Trim('"').Trim();
+            public string Value => label.Groups[2].Value.Trim('\'').Trim() + label.Groups[3].Value.Trim('"').Trim() + label.Groups[4].Value;
         }
 
         /// <summary>
