@@ -214,15 +214,15 @@ namespace BelmeLor
             }
             if (mt.Value.StartsWith(@"<?"))
             {
-                var comment = XmlCmdHeadReg.Match(src, idx);
-                if (null != comment && comment.Success)
+                var declaration = XmlCmdHeadReg.Match(src, idx);
+                if (null != declaration && declaration.Success)
                 {
-                    string tanm = GetTagNameFromHead(comment.Value.Trim('<').Trim('>').Trim('?'), out string atts);
+                    string tanm = GetTagNameFromHead(declaration.Value.Trim('<').Trim('>').Trim('?'), out string atts);
                     return new Element()
                     {
                         Attributes = GetAttsFromStr(atts),
-                        Length = comment.Length,
-                        Start = comment.Index,
+                        Length = declaration.Length,
+                        Start = declaration.Index,
                         TagName = tanm,
                         IsClosed = true
                     };
@@ -230,13 +230,13 @@ namespace BelmeLor
             }
             if (mt.Value.StartsWith(@"<![CDATA["))
             {
-                var comment = CdataHeadReg.Match(src, idx);
-                if (null != comment && comment.Success)
+                var cdata = CdataHeadReg.Match(src, idx);
+                if (null != cdata && cdata.Success)
                     return new Element()
                     {
-                        InnerText = comment.Value.Substring(9, comment.Value.Length - 12),
-                        Length = comment.Length,
-                        Start = comment.Index,
+                        InnerText = cdata.Value.Substring(9, cdata.Value.Length - 12),
+                        Length = cdata.Length,
+                        Start = cdata.Index,
                         TagName = "![CDATA[",
                         IsClosed = true
                     };
@@ -250,8 +250,8 @@ namespace BelmeLor
                     Length = mt.Length,
                     Start = mt.Index
                 };
-            var noteEle = HtmlHeadReg.Match(mt.Value);
-            if (null == noteEle || !noteEle.Success)
+            var headEle = HtmlHeadReg.Match(mt.Value);
+            if (null == headEle || !headEle.Success)
                 return new Element()
                 {
                     NotALabel = true,
@@ -260,13 +260,13 @@ namespace BelmeLor
                 };
 
             string hstr = mt.Value.Trim('<').Trim('>');
-            string nam = GetTagNameFromHead(hstr, out string aras);
+            string nam = GetTagNameFromHead(hstr, out string attrs);
 
             // 判断当前标记是否为闭合标记，并进行处理
             if (hstr.EndsWith("/"))
                 return new Element()
                 {
-                    Attributes = GetAttsFromStr(aras),
+                    Attributes = GetAttsFromStr(attrs),
                     Length = mt.Length,
                     Start = mt.Index,
                     TagName = nam,
@@ -280,7 +280,7 @@ namespace BelmeLor
                 int etx = src.IndexOf(@"</" + nam + ">", ptx);
                 return new Element()
                 {
-                    Attributes = GetAttsFromStr(aras),
+                    Attributes = GetAttsFromStr(attrs),
                     Length = etx < 0 ? mt.Length : etx - mt.Index + nam.Length + 3,
                     Start = mt.Index,
                     TagName = nam,
@@ -294,7 +294,7 @@ namespace BelmeLor
                 Length = mt.Length,
                 Start = mt.Index,
                 TagName = nam,
-                Attributes = GetAttsFromStr(aras),
+                Attributes = GetAttsFromStr(attrs),
                 IsClosed = false
             };
         }
