@@ -137,33 +137,33 @@ namespace BelmeLor
                     idx = lb.Start + lb.Length;
                 else if (lb.ACloseLabel)
                 {
-                    Element tbofs = pBuf.LastOrDefault(x => x.TagName == lb.TagName && !x.IsClosed);
-                    if (null == tbofs)
+                    Element opener = pBuf.LastOrDefault(x => x.TagName == lb.TagName && !x.IsClosed);
+                    if (null == opener)
                         idx = lb.Start + lb.Length;
                     else
                     {
-                        int tbig = pBuf.IndexOf(tbofs);
-                        tbofs.Children.AddRange(pBuf.Skip(tbig + 1));
-                        pBuf.RemoveRange(tbig + 1, pBuf.Count - tbig - 1);
-                        if (tbofs.Children.Count < 1)
-                            tbofs.InnerText = htmlstr.Substring(tbofs.Start + tbofs.Length, lb.Start - tbofs.Start - tbofs.Length);
+                        int openerIdx = pBuf.IndexOf(opener);
+                        opener.Children.AddRange(pBuf.Skip(openerIdx + 1));
+                        pBuf.RemoveRange(openerIdx + 1, pBuf.Count - openerIdx - 1);
+                        if (opener.Children.Count < 1)
+                            opener.InnerText = htmlstr.Substring(opener.Start + opener.Length, lb.Start - opener.Start - opener.Length);
                         else
                         {
-                            var cld = tbofs.Children.First();
-                            if (cld.Start > (tbofs.Start + tbofs.Length))
-                                tbofs.Children.Insert(0, new Element()
+                            var cld = opener.Children.First();
+                            if (cld.Start > (opener.Start + opener.Length))
+                                opener.Children.Insert(0, new Element()
                                 {
-                                    InnerText = htmlstr.Substring(tbofs.Start + tbofs.Length, cld.Start - tbofs.Start - tbofs.Length),
-                                    Start = tbofs.Start + tbofs.Length,
-                                    Length = cld.Start - tbofs.Start - tbofs.Length
+                                    InnerText = htmlstr.Substring(opener.Start + opener.Length, cld.Start - opener.Start - opener.Length),
+                                    Start = opener.Start + opener.Length,
+                                    Length = cld.Start - opener.Start - opener.Length
                                 });
-                            for (int i = 0; i < tbofs.Children.Count - 1; i++)
+                            for (int i = 0; i < opener.Children.Count - 1; i++)
                             {
-                                var cur = tbofs.Children[i];
-                                var nxt = tbofs.Children[i + 1];
+                                var cur = opener.Children[i];
+                                var nxt = opener.Children[i + 1];
                                 if (nxt.Start > (cur.Start + cur.Length))
                                 {
-                                    tbofs.Children.Insert(i + 1, new Element()
+                                    opener.Children.Insert(i + 1, new Element()
                                     {
                                         InnerText = htmlstr.Substring(cur.Start + cur.Length, nxt.Start - cur.Start - cur.Length),
                                         Start = cur.Start + cur.Length,
@@ -172,19 +172,19 @@ namespace BelmeLor
                                     i++;
                                 }
                             }
-                            cld = tbofs.Children.Last();
+                            cld = opener.Children.Last();
                             if (lb.Start > (cld.Start + cld.Length))
-                                tbofs.Children.Add(new Element()
+                                opener.Children.Add(new Element()
                                 {
                                     InnerText = htmlstr.Substring(cld.Start + cld.Length, lb.Start - cld.Start - cld.Length),
                                     Start = cld.Start + cld.Length,
                                     Length = lb.Start - cld.Start - cld.Length
                                 });
                         }
-                        tbofs.Length = lb.Start + lb.Length - tbofs.Start;
-                        tbofs.Children.ForEach(x => x.Parent = tbofs);
-                        tbofs.IsClosed = true;
-                        idx = tbofs.Start + tbofs.Length;
+                        opener.Length = lb.Start + lb.Length - opener.Start;
+                        opener.Children.ForEach(x => x.Parent = opener);
+                        opener.IsClosed = true;
+                        idx = opener.Start + opener.Length;
                     }
                 }
                 else
