@@ -81,7 +81,7 @@ namespace BelmeLor
 
         public static Element CreateNew(Element par, string name, string txt, Dictionary<string, string> atts, Element[] elements, bool isc)
         {
-            Element cntEle = new Element()
+            return new Element()
             {
                 Parent = par,
                 TagName = name,
@@ -90,7 +90,6 @@ namespace BelmeLor
                 Attributes = atts ?? new Dictionary<string, string>(),
                 IsClosed = isc
             };
-            return cntEle;
         }
 
         /// <summary>
