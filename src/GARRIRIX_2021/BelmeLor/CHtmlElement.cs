@@ -48,7 +48,7 @@ namespace BelmeLor
         /// <summary>
         /// 本 CHtmlElement 中包含的子标签的集合。
         /// 本属性的初始值是一个空集。
-        /// 当 ConstituteElement 不是一个容器类型( IsSingleLabel == true )的时候，这个属性无效：一直为空集。
+        /// 当 CHtmlElement 不是一个容器类型( 如 “&lt;br/>” 这种自闭合标签 )的时候，这个属性无效：一直为空集。
         /// </summary>
         public List<Element> Children { get; private set; } = new List<Element>();
         /// <summary>
