@@ -62,11 +62,10 @@ namespace BelmeLor.Tests
             Assert.Equal(new[] { "Mon", "T" }, item.Children.Select(x => x.InnerText));
         }
 
-        [Theory]
-        [InlineData(null)]
-        public void TryParse_RefusesWhatItCannotParse(string text)
+        [Fact]
+        public void TryParse_RefusesWhatItCannotParse()
         {
-            Assert.False(FeedElement.TryParse(text, out IEnumerable<FeedElement> eles, out string message));
+            Assert.False(FeedElement.TryParse(null, out IEnumerable<FeedElement> eles, out string message));
             Assert.Null(eles);
             Assert.StartsWith("feed文档解析异常:", message);
         }
